@@ -1,0 +1,7 @@
+using UnityEngine;
+
+internal enum TileKind {
+	empty,
+	block,
+	prisoner
+}
