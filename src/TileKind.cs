@@ -2,6 +2,6 @@ using UnityEngine;
 
 internal enum TileKind {
 	empty,
-	block,
+	wall,
 	prisoner
 }

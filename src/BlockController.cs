@@ -1,12 +1,5 @@
 using UnityEngine;
 
-// block direction
-public enum BlockDirection
-{
-    BlockDirectionVertical,
-    BlockDirectionHorizon
-}
-
 public class BlockController : MonoBehaviour {
 
     // texture loader instance
@@ -53,6 +46,7 @@ public class BlockController : MonoBehaviour {
         textureLoader = GameObject.FindObjectOfType<TextureLoader>();
         cellMapController = GameObject.FindObjectOfType<CellMapController>();
         gameController = GameObject.FindObjectOfType<GameController>();
+        sprite = GetComponent<SpriteRenderer>();
     }
 
 	// Use this for initialization

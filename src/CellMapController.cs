@@ -14,6 +14,7 @@ public class CellMapController : MonoBehaviour {
 
 	// Use this for initialization
     void Awake() {
+        gameController = GameObject.FindObjectOfType<GameController>();
         resetCellMap();
     }
 	void Start () {
