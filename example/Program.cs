@@ -69,7 +69,7 @@ public static class Program {
 	}
 
 	// the Android activity: logs what it is asked and answers the video calls
-	static void activity(string method) {
+	public static void activity(string method) {
 		Debug.Log("activity: " + method);
 		if (method == "refreshVidioLoad") {
 			GameObject.Find("VidioAndroid").SendMessage("videoLoadOver");
@@ -121,8 +121,9 @@ public static class Program {
 		}
 		foreach (SpriteRenderer sprite in obj.GetComponents<SpriteRenderer>()) {
 			if (sprite.sprite != null) {
-				builder.Append(" [").Append(sprite.sprite.name).Append("] at ").Append(obj.transform.position);
+				builder.Append(" [").Append(sprite.sprite.name).Append(']');
 			}
+			builder.Append(" at ").Append(obj.transform.position);
 		}
 		foreach (Button button in obj.GetComponents<Button>()) {
 			builder.Append(button.enabled ? " (button)" : " (button, disabled)");

@@ -276,6 +276,7 @@ public class PackageLayerController : MonoBehaviour {
 	
 	public void setLayerEnabled(bool isEnabled)
 	{
+		isUnLocking = !isEnabled;
 		backButton.enabled = isEnabled;
 		scrollRect.enabled = isEnabled;
 		foreach (GameObject item in packageItemList)
