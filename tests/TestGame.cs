@@ -87,8 +87,16 @@ static class TestGame {
 		return moves.Count;
 	}
 
-	public static string artName(string name) {
-		return GameObject.Find(name).GetComponent<Image>().sprite.name;
+	// the art of the n-th active image of that name
+	public static string artName(string name, int nth = 1) {
+		foreach (GameObject root in Engine.rootObjects) {
+			foreach (Image image in root.GetComponentsInChildren<Image>()) {
+				if (image.name == name && --nth == 0) {
+					return image.sprite.name;
+				}
+			}
+		}
+		return null;
 	}
 }
 

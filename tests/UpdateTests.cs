@@ -1,0 +1,69 @@
+using UnityEngine;
+using System.IO;
+using Xunit;
+
+// jobs 10 and 11: the content update against the update server's stand-in, and the art and music it brings
+public class UpdateTests {
+	[Fact]
+	public void unlockingPackTwoDownloadsPacksArtAndMusic() {
+		using FolderServer server = new FolderServer(FolderServer.updateServerFolder());
+		GameScene scene = TestGame.start(server.url);
+		scene.saveDataManager.myData.packageList[0].starCount = 9;
+		TestGame.click("Levels");
+		TestGame.click("LockedItem(Clone)");
+		Engine.runSeconds(3);
+		Assert.False(TestGame.shown("PackageUpdate"));
+		Assert.Equal(4, scene.packageDataController.packages.Count);
+		Assert.Equal(12, scene.packageDataController.packages[3].unLockStar);
+		Assert.True(File.Exists(Application.persistentDataPath + "/versions.json"));
+		Assert.True(scene.saveDataManager.myData.isGameUpdateAwake);
+		Assert.False(scene.saveDataManager.myData.packageList[1].isLocked);
+		Assert.True(scene.saveDataManager.myData.packageList[2].isLocked);
+		Assert.Equal("PackageButtons/packageItemBack3", TestGame.artName("LockedItem(Clone)"));
+		Assert.Equal("PackageButtons/packageItemBack4", TestGame.artName("LockedItem(Clone)", 2));
+		Assert.Equal(2, scene.musicManager.musicCount);
+
+		// pack 3 opens with enough stars and plays on the downloaded theme
+		TestGame.click("LockedItem(Clone)");
+		TestGame.click("PackageButton(Clone)", 3);
+		Assert.Equal("Theme/Theme2/levelTitle1", TestGame.artName("Title"));
+		scene.saveDataManager.myData.isGuideOver = true;
+		TestGame.click("LevelButton(Clone)");
+		Assert.Equal("Theme/Theme2/topback1", TestGame.artName("TopBack"));
+		Assert.Equal("Theme/Theme2/h2-1", GameObject.Find("Block1").GetComponent<SpriteRenderer>().sprite.name);
+
+		// the next start checks from the main menu and closes at once
+		GameScene next = TestGame.restart(Application.persistentDataPath, server.url);
+		Engine.runSeconds(2);
+		Assert.Equal("Version checking...", next.mainUpdate.stateText.text);
+		Assert.False(TestGame.shown("MainUpdate"));
+		Assert.True(next.mainMenu.startButton.enabled);
+		Assert.Equal(4, next.packageDataController.packages.Count);
+	}
+
+	[Fact]
+	public void failedUpdateOffersTryAgainAndCancel() {
+		string errorFolder = Path.Combine(Path.GetTempPath(), "blocks-error-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(errorFolder);
+		File.WriteAllText(errorFolder + "/versions.json", "{\"msg\":\"sign error\",\"code\":\"40100005\",\"id\":\"1\"}");
+		using FolderServer storageError = new FolderServer(errorFolder);
+		GameScene scene = TestGame.start(storageError.url);
+		scene.saveDataManager.myData.packageList[0].starCount = 3;
+		TestGame.click("Levels");
+		TestGame.click("LockedItem(Clone)");
+		Engine.runSeconds(1);
+		Assert.True(TestGame.shown("ErrorMenu"));
+
+		// no server at all: the same menu; cancel gives the pack screen back
+		scene.packageUpdate.upyunUrl = TestGame.noServer;
+		scene.packageUpdate.url = TestGame.noServer;
+		TestGame.click("TryAgain");
+		Engine.runSeconds(1);
+		Assert.True(TestGame.shown("ErrorMenu"));
+		TestGame.click("Cancel");
+		Assert.False(TestGame.shown("PackageUpdate"));
+		Assert.True(scene.saveDataManager.myData.packageList[1].isLocked);
+		TestGame.click("PackageBack");
+		Assert.True(TestGame.shown("MainMenu"));
+	}
+}
