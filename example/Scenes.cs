@@ -56,13 +56,8 @@ public static class Scenes {
 		scene.soundManager.tintOverSound = audio(managers, "Sound/tintOver");
 		scene.musicManager.backGround = audio(managers, "Music/backGround1");
 
-		GameObject templates = node("Templates", null);
-		templates.SetActive(false);
-		GameObject block = node("Block", templates);
-		block.AddComponent<SpriteRenderer>();
-		block.AddComponent<BlockController>().cellWidth = 100;
-		GameObject mapData = node("MapData", templates);
-		mapData.AddComponent<MapDataController>().Block = block;
+		GameObject templates = hidden("Templates", null);
+		GameObject mapData = mapTemplate(templates);
 
 		GameObject smallMapBlock = node("SmallMapBlock", templates);
 		smallMapBlock.AddComponent<Image>();
@@ -274,13 +269,8 @@ public static class Scenes {
 		SaveDataManager saveDataManager = managers.AddComponent<SaveDataManager>();
 		TextureLoader textureLoader = managers.AddComponent<TextureLoader>();
 		textureLoader.saveData = saveDataManager;
-		GameObject templates = node("Templates", null);
-		templates.SetActive(false);
-		GameObject block = node("Block", templates);
-		block.AddComponent<SpriteRenderer>();
-		block.AddComponent<BlockController>().cellWidth = 100;
-		GameObject mapData = node("MapData", templates);
-		mapData.AddComponent<MapDataController>().Block = block;
+		GameObject templates = hidden("Templates", null);
+		GameObject mapData = mapTemplate(templates);
 
 		SolutionTimeCounter counter = node("SolutionTimeCounter", null).AddComponent<SolutionTimeCounter>();
 		counter.fileReader = managers.AddComponent<LevelFileReader>();
@@ -290,6 +280,16 @@ public static class Scenes {
 		counter.index = index;
 		counter.overIndex = overIndex;
 		return counter;
+	}
+
+	// the level's map data with its block template
+	static GameObject mapTemplate(GameObject templates) {
+		GameObject block = node("Block", templates);
+		block.AddComponent<SpriteRenderer>();
+		block.AddComponent<BlockController>().cellWidth = 100;
+		GameObject mapData = node("MapData", templates);
+		mapData.AddComponent<MapDataController>().Block = block;
+		return mapData;
 	}
 
 	static GameObject node(string name, GameObject parent) {

@@ -10,6 +10,7 @@ public class ScreenTests {
 		GameScene scene = TestGame.start();
 		Assert.Contains("awakeEvent", TestGame.activityCalls);
 		Assert.True(TestGame.shown("MainBack(Clone)"));
+		Assert.True(scene.musicManager.backGround.isPlaying);
 
 		TestGame.toggle("Music");
 		Assert.True(scene.musicManager.backGround.mute);
