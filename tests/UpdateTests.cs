@@ -43,26 +43,33 @@ public class UpdateTests {
 
 	[Fact]
 	public void failedUpdateOffersTryAgainAndCancel() {
-		string errorFolder = Path.Combine(Path.GetTempPath(), "blocks-error-" + System.Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(errorFolder);
-		File.WriteAllText(errorFolder + "/versions.json", "{\"msg\":\"sign error\",\"code\":\"40100005\",\"id\":\"1\"}");
-		using FolderServer storageError = new FolderServer(errorFolder);
-		GameScene scene = TestGame.start(storageError.url);
+		GameScene scene = TestGame.start();
 		scene.saveDataManager.myData.packageList[0].starCount = 3;
 		TestGame.click("Levels");
 		TestGame.click("LockedItem(Clone)");
 		Engine.runSeconds(1);
 		Assert.True(TestGame.shown("ErrorMenu"));
-
-		// no server at all: the same menu; cancel gives the pack screen back
-		scene.packageUpdate.upyunUrl = TestGame.noServer;
-		scene.packageUpdate.url = TestGame.noServer;
-		TestGame.click("TryAgain");
-		Engine.runSeconds(1);
-		Assert.True(TestGame.shown("ErrorMenu"));
 		TestGame.click("Cancel");
 		Assert.False(TestGame.shown("PackageUpdate"));
 		Assert.True(scene.saveDataManager.myData.packageList[1].isLocked);
+
+		// the pack screen takes taps again; a storage error reply opens the same menu
+		string errorFolder = Path.Combine(Path.GetTempPath(), "blocks-error-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(errorFolder);
+		File.WriteAllText(errorFolder + "/versions.json", "{\"msg\":\"sign error\",\"code\":\"40100005\",\"id\":\"1\"}");
+		using FolderServer storageError = new FolderServer(errorFolder);
+		scene.packageUpdate.url = storageError.url;
+		TestGame.click("LockedItem(Clone)");
+		Engine.runSeconds(1);
+		Assert.True(TestGame.shown("ErrorMenu"));
+
+		// try again once the update server runs
+		using FolderServer server = new FolderServer(FolderServer.updateServerFolder());
+		scene.packageUpdate.url = server.url;
+		TestGame.click("TryAgain");
+		Engine.runSeconds(3);
+		Assert.False(TestGame.shown("PackageUpdate"));
+		Assert.False(scene.saveDataManager.myData.packageList[1].isLocked);
 		TestGame.click("PackageBack");
 		Assert.True(TestGame.shown("MainMenu"));
 	}
