@@ -222,7 +222,7 @@ public class Behaviour : Component {
 public class MonoBehaviour : Behaviour {
     internal bool awoken;
     internal bool started;
-    // OnEnable has run and OnDisable has not since.
+    // OnEnable has run since the object last became active.
     internal bool live;
 
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
@@ -477,7 +477,7 @@ public static class Engine {
         runActivation(behaviours(sceneObjects()));
     }
 
-    // One frame: Start, Update, coroutines, LateUpdate, destroys; then the clock moves on 1/60 s.
+    // One frame: Start, Update, coroutines, destroys; then the clock moves on 1/60 s.
     public static void frame() {
         loadScene();
         frameCount++;
@@ -485,9 +485,7 @@ public static class Engine {
         foreach (MonoBehaviour b in behaviours(sceneObjects())) {
             if (!b.started && b.awoken && b.enabled && alive(b)) {
                 b.started = true;
-                if (call(b, "Start", out object result) && result is IEnumerator routine) {
-                    b.StartCoroutine(routine);
-                }
+                call(b, "Start", out _);
             }
         }
         foreach (MonoBehaviour b in behaviours(sceneObjects())) {
@@ -506,11 +504,6 @@ public static class Engine {
             }
         }
         coroutines.RemoveAll(c => c.done);
-        foreach (MonoBehaviour b in behaviours(sceneObjects())) {
-            if (b.started && b.enabled && alive(b)) {
-                call(b, "LateUpdate", out _);
-            }
-        }
         destroyPending();
         clock += frameTime;
         // While a download runs, a frame lasts 1/60 s of real time as on a device, so that
@@ -615,10 +608,7 @@ public static class Engine {
 
     static void deactivate(GameObject g) {
         foreach (MonoBehaviour b in behaviours(tree(g, new List<GameObject>()))) {
-            if (b.live) {
-                b.live = false;
-                call(b, "OnDisable", out _);
-            }
+            b.live = false;
         }
         foreach (Coroutine c in coroutines) {
             if (!alive(c.owner)) {
@@ -661,13 +651,7 @@ public static class Engine {
 
     static void finish(List<MonoBehaviour> list) {
         foreach (MonoBehaviour b in list) {
-            if (b.live) {
-                b.live = false;
-                call(b, "OnDisable", out _);
-            }
-            if (b.awoken) {
-                call(b, "OnDestroy", out _);
-            }
+            b.live = false;
         }
     }
 

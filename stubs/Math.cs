@@ -14,7 +14,6 @@ public struct Vector2 : IEquatable<Vector2> {
     }
 
     public float sqrMagnitude => x * x + y * y;
-    public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -47,9 +46,7 @@ public struct Vector3 : IEquatable<Vector3> {
 
     public Vector3(float x, float y) : this(x, y, 0) { }
 
-    public static Vector3 zero => new Vector3(0, 0, 0);
     public float sqrMagnitude => x * x + y * y + z * z;
-    public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -84,10 +81,6 @@ public struct Rect {
     public bool Contains(Vector2 point) =>
         point.x >= Math.Min(x, x + width) && point.x < Math.Max(x, x + width)
         && point.y >= Math.Min(y, y + height) && point.y < Math.Max(y, y + height);
-
-    public override string ToString() =>
-        string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})",
-            x, y, width, height);
 }
 
 public static class Mathf {
@@ -95,24 +88,14 @@ public static class Mathf {
     public static int Max(int a, int b) => a > b ? a : b;
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     // Halves go to the even neighbour, as in the engine.
     public static float Round(float f) => (float)Math.Round(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-    public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-    public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+    public static float Clamp01(float value) => value < 0 ? 0 : value > 1 ? 1 : value;
 }
 
 public static class Random {
     static System.Random random = new System.Random();
-
-    public static void InitState(int seed) {
-        random = new System.Random(seed);
-    }
 
     // max is exclusive; an empty range gives min.
     public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);

@@ -7,14 +7,10 @@ namespace UnityEngine;
 public enum RuntimePlatform {
     OSXEditor,
     OSXPlayer,
-    WindowsPlayer,
     OSXDashboardPlayer,
-    WindowsEditor,
     IPhonePlayer,
     Android,
-    LinuxPlayer,
-    LinuxEditor,
-    WebGLPlayer
+    LinuxPlayer
 }
 
 public static class Application {
@@ -131,7 +127,7 @@ public static class Input {
 
     internal static void reset() {
         held = pressed = released = down = up = false;
-        mousePosition = Vector3.zero;
+        mousePosition = new Vector3();
     }
 }
 
