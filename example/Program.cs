@@ -1,5 +1,6 @@
 // The start: does the engine's part of running the game. It builds the scene named on the command line,
-// loads it and runs frames; in the game it reads a player's commands from standard input.
+// loads it and runs frames; in the game it reads a player's commands from standard input. It also holds
+// the stand-in for the Android activity and its video ads (activity).
 using UnityEngine;
 using UnityEngine.UI;
 using System;
