@@ -11,14 +11,10 @@ using System.Threading.Tasks;
 namespace UnityEngine;
 
 public static class Resources {
-    static string root;
     static readonly Dictionary<string, EngineObject> loaded = new Dictionary<string, EngineObject>();
 
-    // The Resources folder: Assets/Resources of the checkout unless set.
-    public static string rootPath {
-        get => root ?? Path.Combine(Application.assetsFolder, "Resources");
-        set => root = value;
-    }
+    // The Resources folder: Assets/Resources of the checkout.
+    static string rootPath => Path.Combine(Application.assetsFolder, "Resources");
 
     // The file of that path under Resources, with any extension; null when there is none.
     public static EngineObject Load(string path) => Load<EngineObject>(path);
@@ -48,7 +44,6 @@ public static class Resources {
     }
 
     internal static void reset() {
-        root = null;
         loaded.Clear();
     }
 }
@@ -100,11 +95,9 @@ public class Texture2D : EngineObject {
 
 public sealed class Sprite : EngineObject {
     public Texture2D texture { get; private set; }
-    public Rect rect { get; private set; }
-    public Vector2 pivot { get; private set; }
 
     public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-        new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+        new Sprite { texture = texture, name = texture.name };
 }
 
 public class SpriteRenderer : Component {

@@ -70,10 +70,7 @@ public class AndroidJavaObject : IDisposable {
     // set by the start: receives the name of each method called on a Java object
     public static Action<string> activityHandler;
 
-    public string className { get; }
-
     public AndroidJavaObject(string className, params object[] args) {
-        this.className = className;
     }
 
     public T GetStatic<T>(string fieldName) {
@@ -158,7 +155,6 @@ public sealed class Camera : Behaviour {
 public static class Time {
     public static float deltaTime => Engine.frameTime;
     public static float time => (float)Engine.clock;
-    public static int frameCount => Engine.frameCount;
 }
 
 public static class Debug {

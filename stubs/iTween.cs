@@ -5,9 +5,9 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour {
     // every ease type moves linearly here
-    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeInExpo, easeOutExpo, easeInOutExpo, spring }
+    public enum EaseType { linear, easeOutExpo }
 
-    public enum LoopType { none, loop, pingPong }
+    public enum LoopType { none, loop }
 
     // false on a copy made by Instantiate, which has nothing to play
     bool configured;
@@ -20,7 +20,6 @@ public class iTween : MonoBehaviour {
     float elapsed;
     bool begun;
     bool finished;
-    bool backwards;
     // MoveTo: the world start; MoveBy: the local start
     Vector3 from;
     // MoveBy: the amount turned by the object's rotation
@@ -43,31 +42,13 @@ public class iTween : MonoBehaviour {
                 old.stop();
             }
         }
-        Vector3 position = target.transform.position;
-        object given = args["position"];
-        if (given is Transform t) {
-            position = t.position;
-        } else if (given is Vector3 v3) {
-            position = v3;
-        } else if (given is Vector2 v2) {
-            position = v2;
-        }
-        position = new Vector3(number(args, "x", position.x), number(args, "y", position.y), number(args, "z", position.z));
-        start(target, false, position, args);
+        start(target, false, (Vector3)args["position"], args);
     }
 
-    // Moves target by args["x"] (and "y", "z") along its own axes over args["time"] seconds;
+    // Moves target by args["x"] along its own x axis over args["time"] seconds;
     // with "looptype" loop it starts again from where it began, forever.
     public static void MoveBy(GameObject target, Hashtable args) {
-        Vector3 amount = args["amount"] is Vector3 v ? v : new Vector3(number(args, "x", 0), number(args, "y", 0), number(args, "z", 0));
-        start(target, true, amount, args);
-    }
-
-    // Stops every tween on target.
-    public static void Stop(GameObject target) {
-        foreach (iTween tween in target.GetComponents<iTween>()) {
-            tween.stop();
-        }
+        start(target, true, new Vector3(number(args, "x", 0), 0, 0), args);
     }
 
     static void start(GameObject target, bool moveBy, Vector3 value, Hashtable args) {
@@ -76,8 +57,7 @@ public class iTween : MonoBehaviour {
         tween.moveBy = moveBy;
         tween.target = value;
         tween.duration = number(args, "time", 1f);
-        tween.loop = args["looptype"] is LoopType l ? l
-            : Enum.TryParse(args["looptype"] as string, out LoopType loopNamed) ? loopNamed : LoopType.none;
+        tween.loop = args["looptype"] is LoopType l ? l : LoopType.none;
         tween.oncomplete = args["oncomplete"] as string;
     }
 
@@ -106,11 +86,10 @@ public class iTween : MonoBehaviour {
         }
         elapsed += Time.deltaTime;
         float progress = duration <= 0 ? 1f : Mathf.Clamp01(elapsed / duration);
-        float share = backwards ? 1f - progress : progress;
         if (moveBy) {
-            transform.localPosition = from + offset * share;
+            transform.localPosition = from + offset * progress;
         } else {
-            transform.position = from + (target - from) * share;
+            transform.position = from + (target - from) * progress;
         }
         if (progress < 1f) {
             return;
@@ -123,6 +102,5 @@ public class iTween : MonoBehaviour {
             return;
         }
         elapsed = Math.Max(0f, elapsed - duration);
-        backwards = loop == LoopType.pingPong && !backwards;
     }
 }
