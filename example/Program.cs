@@ -76,6 +76,8 @@ public static class Program {
 			GameObject.Find("VidioAndroid").SendMessage("videoLoadOver");
 		} else if (method == "showVidio") {
 			GameObject.Find("Game").SendMessage("vidioShowOver");
+			// then loads the next video, as an ad service's activity does
+			GameObject.Find("VidioAndroid").SendMessage("videoLoadOver");
 		}
 	}
 

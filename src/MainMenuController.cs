@@ -56,8 +56,7 @@ public class MainMenuController : MonoBehaviour
             soundCB(isOn);
         });
         backGround = Instantiate(textureLoader.MainBack,this.gameObject.transform) as GameObject;
-        // Applying the saved states sets the icons and the managers, and it saves again, but it
-        // does not move the toggles themselves.
+        // Applying the saved states sets the toggles, the icons and the managers, and it saves again.
         musicCB(saveDataManager.myData.isMusicOn);
         soundCB(saveDataManager.myData.isSoundOn);
 
@@ -118,6 +117,7 @@ public class MainMenuController : MonoBehaviour
     void musicCB(bool isOn)
     {
         musicManager.setMusicEnabled(isOn);
+        musicToggle.isOn = isOn;
         musicOn.enabled = isOn;
         musicOff.enabled = !isOn;
         saveDataManager.myData.isMusicOn = isOn;
@@ -126,6 +126,7 @@ public class MainMenuController : MonoBehaviour
     void soundCB(bool isOn)
     {
         soundManager.setSoundEnabled(isOn);
+        soundToggle.isOn = isOn;
         soundOn.enabled = isOn;
         soundOff.enabled = !isOn;
         saveDataManager.myData.isSoundOn = isOn;

@@ -150,6 +150,7 @@ public class PauseMenuController : MonoBehaviour {
 	void musicCB(bool isOn)
 	{
 		musicManager.setMusicEnabled (isOn);
+		musicToggle.isOn = isOn;
 		musicOn.enabled = isOn;
 		musicOff.enabled = !isOn;
 		
@@ -160,6 +161,7 @@ public class PauseMenuController : MonoBehaviour {
 	void soundCB(bool isOn)
 	{
 		soundManager.setSoundEnabled (isOn);
+		soundToggle.isOn = isOn;
 		soundOn.enabled = isOn;
 		soundOff.enabled = !isOn;
 		

@@ -97,6 +97,7 @@ public class UpdateController : MonoBehaviour {
 	}
 	private void cancel() {
 		soundManager.playButtonSound();
+		errorMenu.SetActive(false);
 		packageDataController.refreshPackageData(localVersion == null ? 2 : localVersion.packageCount * 2);
 		gameObject.SetActive(false);
 		if (isMainMenu) {

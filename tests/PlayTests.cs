@@ -113,6 +113,14 @@ public class PlayTests {
 		Assert.Contains("showVidio", TestGame.activityCalls);
 		Assert.Equal(1, scene.saveDataManager.myData.hintCount);
 		Assert.False(TestGame.shown("VideoOffer"));
+
+		// the activity loads the next video: a second run-out, a second video, a second hint
+		TestGame.click("Hint");
+		TestGame.click("Refresh");
+		TestGame.click("Hint");
+		TestGame.click("Video");
+		Assert.Equal(1, scene.saveDataManager.myData.hintCount);
+		Assert.False(TestGame.shown("VideoOffer"));
 	}
 
 	[Fact]

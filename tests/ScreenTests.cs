@@ -29,6 +29,12 @@ public class ScreenTests {
 		TestGame.click("Start");
 		Assert.True(TestGame.shown("Game"));
 		Assert.Equal("3", TestGame.text("LevelText"));
+
+		// the next start shows the saved state: one tap turns music on again
+		scene = TestGame.restart(Application.persistentDataPath);
+		TestGame.toggle("Music");
+		Assert.True(scene.saveDataManager.myData.isMusicOn);
+		Assert.True(scene.mainMenu.musicOn.enabled);
 	}
 
 	[Fact]
@@ -110,6 +116,14 @@ public class ScreenTests {
 		TestGame.click("Exit");
 		Assert.True(TestGame.shown("MainMenu"));
 		Assert.False(TestGame.shown("Game"));
+
+		// each menu's toggle follows what the other saved: one tap always switches
+		TestGame.toggle("Music");
+		Assert.True(scene.saveDataManager.myData.isMusicOn);
+		TestGame.click("Start");
+		TestGame.click("Menu");
+		TestGame.toggle("PauseMusic");
+		Assert.False(scene.saveDataManager.myData.isMusicOn);
 	}
 
 	[Fact]

@@ -59,7 +59,9 @@ public class UpdateTests {
 		File.WriteAllText(errorFolder + "/versions.json", "{\"msg\":\"sign error\",\"code\":\"40100005\",\"id\":\"1\"}");
 		using FolderServer storageError = new FolderServer(errorFolder);
 		scene.packageUpdate.url = storageError.url;
-		TestGame.click("LockedItem(Clone)");
+		// the next check shows no error menu until it fails
+		EventSystem.click("LockedItem(Clone)");
+		Assert.False(TestGame.shown("ErrorMenu"));
 		Engine.runSeconds(1);
 		Assert.True(TestGame.shown("ErrorMenu"));
 
