@@ -140,7 +140,7 @@ public class PackageLayerController : MonoBehaviour {
 		// Each entry is 145 high with a 10 gap; 5 packs give 145*5 + 4*10 = 765.
 		rt.sizeDelta = new Vector2(rt.sizeDelta.x, 145 * count + (count - 1) * 10);
 		// Scrolls so that the current pack is near the top.
-		rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, (saveData.myData.curPackage - 1) * 145);
+		rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, (saveData.myData.curPackage - 1) * (145 + 10));
 	}
 	
 	//图包点击时的处理

@@ -53,7 +53,7 @@ public class UpYunHeadersMaker : MonoBehaviour {
         }
         try {
             string msg = (string)jd ["msg"];
-            string code = (string)jd ["code"];
+            string code = jd ["code"].ToString();
             string iddd = (string)jd["id"];
             
             Debug.Log (result);

@@ -141,7 +141,7 @@ public class UpdateController : MonoBehaviour {
 		for (var i = 0; i < (newVersion.packageCount - 1) * 2; i++) {
 			var datVersion = newVersion.packageDataVersions[i].version;
 			var locDatVersion = 0;
-			if (localVersion != null && localVersion.packageCount > i) {
+			if (localVersion != null && localVersion.packageDataVersions.Count > i) {
 				locDatVersion = localVersion.packageDataVersions[i].version;
 			}
 			if (locDatVersion < datVersion) {
@@ -152,7 +152,7 @@ public class UpdateController : MonoBehaviour {
 		for (var i = 0; i < newVersion.packageCount - 1; i++) {
 			var pacVersion = newVersion.packageVersions[i].version;
 			var locPacVersion = 0;
-			if (localVersion != null && localVersion.packageCount > i) {
+			if (localVersion != null && localVersion.packageVersions.Count > i) {
 				locPacVersion = localVersion.packageVersions[i].version;
 			}
 			if (locPacVersion < pacVersion) {

@@ -43,6 +43,7 @@ public class WinLayerController : MonoBehaviour {
 
 	void OnEnable() {
 		if (isStart) {
+			Destroy(backImage.sprite);
 			soundManager.playWinSound();
 			refreshLayer();
 		}

@@ -39,6 +39,25 @@ public class UpdateTests {
 		Assert.False(TestGame.shown("MainUpdate"));
 		Assert.True(next.mainMenu.startButton.enabled);
 		Assert.Equal(4, next.packageDataController.packages.Count);
+
+		// a newer version with a third theme brings packs 5 and 6 and that theme
+		string folder = FolderServer.updateServerFolder();
+		string newer = Path.Combine(Path.GetTempPath(), "blocks-newer-" + System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(newer + "/dataFiles");
+		Directory.CreateDirectory(newer + "/packages/Android");
+		File.Copy(folder + "/dataFiles/3.bytes", newer + "/dataFiles/5.bytes");
+		File.Copy(folder + "/dataFiles/4.bytes", newer + "/dataFiles/6.bytes");
+		File.Copy(folder + "/packages/Android/theme2", newer + "/packages/Android/theme3");
+		File.WriteAllText(newer + "/versions.json", "{\"versionId\":2,\"packageCount\":3,\"packageItemVersion\":1,\"musicVersion\":1,"
+			+ "\"packageVersions\":[{\"packageName\":\"theme2\",\"version\":1},{\"packageName\":\"theme3\",\"version\":1}],"
+			+ "\"packageDataVersions\":[{\"packageName\":\"3\",\"version\":1},{\"packageName\":\"4\",\"version\":1},"
+			+ "{\"packageName\":\"5\",\"version\":1},{\"packageName\":\"6\",\"version\":1}]}");
+		using FolderServer newerServer = new FolderServer(newer);
+		GameScene third = TestGame.restart(Application.persistentDataPath, newerServer.url);
+		Engine.runSeconds(2);
+		Assert.False(TestGame.shown("MainUpdate"));
+		Assert.Equal(6, third.packageDataController.packages.Count);
+		Assert.True(File.Exists(Application.persistentDataPath + "/packages/theme3"));
 	}
 
 	[Fact]
