@@ -64,7 +64,7 @@ public class BlockController : MonoBehaviour {
     // init block texture
     public void initSprite() {
         if (id == 0) {
-            targetObj = Instantiate(TextureLoader.getRandTextureFromArray(textureLoader.targetObj), gameObject.transform, false) as GameObject;
+            targetObj = Instantiate(TextureLoader.getRandTextureFromArray(textureLoader.targetObj), gameObject.transform, false);
             particle = targetObj.GetComponentInChildren<ParticleSystem>(true);
             resetPosition();
             return;

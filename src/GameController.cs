@@ -87,7 +87,7 @@ public class GameController : MonoBehaviour {
 			if (backGround != null) {
 				Destroy(backGround);
 			}
-			backGround = Instantiate(textureLoader.GameBack, mainObject.transform) as GameObject;
+			backGround = Instantiate(textureLoader.GameBack, mainObject.transform);
 		}
 		int packageId = saveDataManager.myData.curPackage;
 		int levelId = saveDataManager.myData.curLevel;
@@ -101,7 +101,7 @@ public class GameController : MonoBehaviour {
 			}
 			Destroy(curMapData);
 		}
-		curMapData = Instantiate(mapData, board, false) as GameObject;
+		curMapData = Instantiate(mapData, board, false);
 		curMapDataController = curMapData.GetComponent<MapDataController>();
 		curMapDataController.best = curPuzzleData.best;
 		curMapDataController.level = curPuzzleData.level;
@@ -217,7 +217,7 @@ public class GameController : MonoBehaviour {
 		}
 		puzzleSolver.initBlocks(curMapDataController.blocks);
 		Move move = puzzleSolver.solveBlocks()[0];
-		hintObject = Instantiate(hintItem, board, false) as GameObject;
+		hintObject = Instantiate(hintItem, board, false);
 		hintObject.GetComponent<HintItemController>().initWithMove(move, curMapDataController.getBlockWithId(move._blockId));
 	}
 

@@ -35,7 +35,7 @@ public class LevelLayerController : MonoBehaviour
         levelButtons = new ArrayList();
         //加载当前package内关卡信息
         initLevels();
-        backGround = Instantiate(textureLoader.LevelBack, this.gameObject.transform) as GameObject;
+        backGround = Instantiate(textureLoader.LevelBack, this.gameObject.transform);
         title.sprite = Sprite.Create(textureLoader.levelTitle,
             new Rect(0, 0,
             textureLoader.levelTitle.width, textureLoader.levelTitle.height),
@@ -70,7 +70,7 @@ public class LevelLayerController : MonoBehaviour
         // The background and title are rebuilt here too, since textureLoader may supply different
         // art for the current package.
         Destroy(backGround);
-        backGround = Instantiate(textureLoader.LevelBack, this.gameObject.transform) as GameObject;
+        backGround = Instantiate(textureLoader.LevelBack, this.gameObject.transform);
         title.sprite = Sprite.Create(textureLoader.levelTitle,
             new Rect(0, 0,
             textureLoader.levelTitle.width, textureLoader.levelTitle.height),
@@ -84,7 +84,7 @@ public class LevelLayerController : MonoBehaviour
         int levelCount = packageDataController.packages[packageId - 1].levelCount;
         for (int i = 0; i < levelCount; i++)
         {
-            GameObject levelButton = Instantiate(LevelButton,scrollViewContent.transform, false) as GameObject;
+            GameObject levelButton = Instantiate(LevelButton,scrollViewContent.transform, false);
             levelButtons.Add(levelButton);
             initLevelButton(levelButton, i);
             Button button = levelButton.GetComponent<Button>();

@@ -55,7 +55,7 @@ public class MainMenuController : MonoBehaviour
         soundToggle.onValueChanged.AddListener((isOn) => {
             soundCB(isOn);
         });
-        backGround = Instantiate(textureLoader.MainBack,this.gameObject.transform) as GameObject;
+        backGround = Instantiate(textureLoader.MainBack,this.gameObject.transform);
         // Applying the saved states sets the toggles, the icons and the managers, and it saves again.
         musicCB(saveDataManager.myData.isMusicOn);
         soundCB(saveDataManager.myData.isSoundOn);
@@ -96,7 +96,7 @@ public class MainMenuController : MonoBehaviour
         if (isStart)
         {
             Destroy(backGround);
-            backGround = Instantiate(textureLoader.MainBack, this.gameObject.transform) as GameObject;
+            backGround = Instantiate(textureLoader.MainBack, this.gameObject.transform);
             musicCB(saveDataManager.myData.isMusicOn);
             soundCB(saveDataManager.myData.isSoundOn);
         }

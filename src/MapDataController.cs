@@ -34,7 +34,7 @@ public class MapDataController : MonoBehaviour {
 	{
 		for (int i = 0; i < blockData.Count; i++)
 		{
-			GameObject obj = Instantiate(Block) as GameObject;
+			GameObject obj = Instantiate(Block);
 			BlockController blockController = obj.GetComponent<BlockController>();
 			blockController.id = ((BlockData)blockData[i]).id;
 			blockController.width = ((BlockData)blockData[i]).width; 

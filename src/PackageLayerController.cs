@@ -56,7 +56,7 @@ public class PackageLayerController : MonoBehaviour {
 	void Start () {
 		isStart = true;
 		initPackageLayer ();
-		backGround = (GameObject)Instantiate (textureLoader.MainBack, this.gameObject.transform);
+		backGround = Instantiate (textureLoader.MainBack, this.gameObject.transform);
 	}
 
 	void Update () {
@@ -71,7 +71,7 @@ public class PackageLayerController : MonoBehaviour {
 		if (isStart)
 		{
 			Destroy (backGround);
-			backGround = (GameObject)Instantiate (textureLoader.MainBack, this.gameObject.transform);
+			backGround = Instantiate (textureLoader.MainBack, this.gameObject.transform);
 			refreshLayer ();
 		}
 	}
@@ -100,7 +100,7 @@ public class PackageLayerController : MonoBehaviour {
 			GameObject item;
 			if (isLocked)
 			{
-				item = (GameObject)Instantiate (LockedItem, scrollViewContent.transform, false);
+				item = Instantiate (LockedItem, scrollViewContent.transform, false);
 				Text text = item.GetComponentInChildren<Text>();
 				text.text = "" + saveData.getAllStar() + "/" + pData.unLockStar;
 				// Plays the waiting-to-unlock animation once enough stars are earned; the actual
@@ -110,7 +110,7 @@ public class PackageLayerController : MonoBehaviour {
 					item.GetComponentInChildren<Animation>().Play("jiesuo");
 				}
 			}else{
-				item = (GameObject)Instantiate (PackageButton, scrollViewContent.transform, false);
+				item = Instantiate (PackageButton, scrollViewContent.transform, false);
 				foreach (Text text in item.GetComponentsInChildren<Text>())
 				{
 					if (text.name == "StarText")
@@ -231,7 +231,7 @@ public class PackageLayerController : MonoBehaviour {
 
 		//加入进度
 		PackageData pData = packageDataController.packages[itemId - 1];
-		GameObject item = (GameObject)Instantiate (PackageButton, scrollViewContent.transform, false);
+		GameObject item = Instantiate (PackageButton, scrollViewContent.transform, false);
 		foreach (Text text in item.GetComponentsInChildren<Text>())
 		{
 			if (text.name == "StarText")

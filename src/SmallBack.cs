@@ -40,16 +40,16 @@ public class SmallBack : MonoBehaviour {
     /// </summary>
     void refreshSmallBack(){
         Texture2D texture = TextureLoader.getRandTextureFromArray (textureLoader.topBack);
-        topBack.sprite = Sprite.Create ((Texture2D)texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
+        topBack.sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
         topBack.SetNativeSize ();
         Texture2D texture1 = TextureLoader.getRandTextureFromArray (textureLoader.smallBack1);
-        smallBack1.sprite = Sprite.Create ((Texture2D)texture1, new Rect (0, 0, texture1.width, texture1.height), new Vector2 (0.5f, 0.5f));
+        smallBack1.sprite = Sprite.Create (texture1, new Rect (0, 0, texture1.width, texture1.height), new Vector2 (0.5f, 0.5f));
         smallBack1.SetNativeSize ();
         Texture2D texture2 = TextureLoader.getRandTextureFromArray (textureLoader.smallBack2);
-        smallBack2.sprite = Sprite.Create ((Texture2D)texture2, new Rect (0, 0, texture2.width, texture2.height), new Vector2 (0.5f, 0.5f));
+        smallBack2.sprite = Sprite.Create (texture2, new Rect (0, 0, texture2.width, texture2.height), new Vector2 (0.5f, 0.5f));
         smallBack2.SetNativeSize ();
         Texture2D texture3 = TextureLoader.getRandTextureFromArray (textureLoader.smallBack3);
-        smallBack3.sprite = Sprite.Create ((Texture2D)texture3, new Rect (0, 0, texture3.width, texture3.height), new Vector2 (0.5f, 0.5f));
+        smallBack3.sprite = Sprite.Create (texture3, new Rect (0, 0, texture3.width, texture3.height), new Vector2 (0.5f, 0.5f));
         smallBack3.SetNativeSize ();
     }
 }

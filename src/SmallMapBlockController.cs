@@ -48,7 +48,7 @@ public class SmallMapBlockController : MonoBehaviour {
             }
         }
         Image image = GetComponent<Image> ();
-        image.sprite = Sprite.Create ((Texture2D)curTexture, new Rect (0, 0, curTexture.width, curTexture.height), new Vector2 (0.5f, 0.5f));
+        image.sprite = Sprite.Create (curTexture, new Rect (0, 0, curTexture.width, curTexture.height), new Vector2 (0.5f, 0.5f));
           image.SetNativeSize ();
         resetPosition();
     }

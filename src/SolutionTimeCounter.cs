@@ -42,7 +42,7 @@ public class SolutionTimeCounter : MonoBehaviour {
 		//一关的难度
 		curPuzzleData = fileReader.getPuzzleDataFromDifficultAndLevel (
 			difficult, level);
-		curMapData = Instantiate (mapData) as GameObject;
+		curMapData = Instantiate (mapData);
 		curMapDataController = curMapData.GetComponent<MapDataController> ();
 		
 		curMapDataController.best = curPuzzleData.best;
