@@ -225,8 +225,7 @@ public class LevelFileReader : MonoBehaviour
     {
         byte[] buffer = br.ReadBytes (4);
         System.Array.Reverse(buffer);
-        int result = System.BitConverter.ToInt32 (buffer, 0);
-        return result;
+        return System.BitConverter.ToInt32 (buffer, 0);
     }
 
     /// <summary>

@@ -252,7 +252,6 @@ public class PackageLayerController : MonoBehaviour {
 		);
 		// Inserting back at itemId - 1 keeps list index equal to pack number minus one.
 		packageItemList.Insert (itemId - 1, item);
-		VerticalLayoutGroup vg = scrollViewContent.GetComponent<VerticalLayoutGroup>();
 		// Reparenting every entry out and back in puts the sibling order, and so the layout order,
 		// in list order, with the new entry in its proper place.
 		foreach (GameObject go in packageItemList)

@@ -89,9 +89,7 @@ class BoardAndLevel
 	{	
 		this.board = board;
 		this.level = level;
-		int localCode = board.code;
-		localCode = localCode * 314159 + level;
-		code = localCode;
+		code = board.code * 314159 + level;
 	}
 	
 	public override bool Equals(Object obj)
