@@ -50,7 +50,7 @@ public class HintItemController : MonoBehaviour {
 	/// length. Example: left, distance 2, cellWidth 100 shifts it 2 units right.
 	/// </summary>
 	private void initMoveAction(SpriteRenderer sprite, Move move, BlockController block){
-		switch(move._move){
+		switch(move._direction){
 		case Direction.left:{
 			sprite.transform.Rotate(new Vector3(0f, 0f, 180f));
 			sprite.transform.position = new Vector3(sprite.transform.position.x + move._distance * block.cellWidth/100, 
@@ -85,7 +85,7 @@ public class HintItemController : MonoBehaviour {
 		block.resetPosition();
 		transform.position = block.transform.position;
 
-		switch(move._move){
+		switch(move._direction){
 		case Direction.left:
 			transform.position = new Vector3(transform.position.x - block.cellWidth * move._distance/100, transform.position.y, 0f);
 			break;

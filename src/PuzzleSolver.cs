@@ -121,13 +121,13 @@ class DepthAndMoveAndState
 
 
 public class Move {
-	public Direction _move;
+	public Direction _direction;
 	public int _blockId;
 	public int _distance;
 	public Move(int blockId, Direction direction, int distance)
 	{
 		_blockId = blockId;
-		_move = direction;
+		_direction = direction;
 		_distance = distance;
 	}
 
@@ -236,14 +236,14 @@ public class PuzzleSolver : MonoBehaviour {
 			Block prisoner = lastState.Find(delegate(Block obj){
 				return obj._kind == TileKind.prisoner;
 			});
-			bool flag = true;
+			bool isSolved = true;
 			// Solved when every cell to the right of the target in its row is empty.
 			for (int i = prisoner._x + prisoner._length; i < 6; i++)
 			{
-				flag = flag && boardKey.getData(prisoner._y, i) == TileKind.empty;
-				if (!flag) break;
+				isSolved = isSolved && boardKey.getData(prisoner._y, i) == TileKind.empty;
+				if (!isSolved) break;
 			}
-			if (flag)
+			if (isSolved)
 			{
 				Block target = lastState.Find(delegate(Block obj){
 					return obj._id == 0;
@@ -259,13 +259,13 @@ public class PuzzleSolver : MonoBehaviour {
 					if (itMove._blockId == -1)
 						break;
 					
-					Move move = new Move(itMove._blockId, itMove._move, itMove._distance);
+					Move move = new Move(itMove._blockId, itMove._direction, itMove._distance);
 					result.Insert(0, move);
 					Block block = lastState.Find(delegate(Block obj){
 						return obj._id == itMove._blockId;
 					});
 					
-					switch (itMove._move)
+					switch (itMove._direction)
 					{
 					case Direction.left:
 						block._x += itMove._distance;
@@ -312,12 +312,12 @@ public class PuzzleSolver : MonoBehaviour {
 				
 				if (block._isHorizontal)
 				{
-					int target = block._x;
+					int origin = block._x;
 					// Slides one cell at a time and stops at the first wall or edge, so each
 					// reachable distance becomes its own move.
 					for(int left = 1; left < 6; left++)
 					{
-						int newX = target - left;
+						int newX = origin - left;
 						if(newX >= 0 && boardKey.getData(block._y, newX) == TileKind.empty)
 						{
 							block._x = newX;
@@ -332,10 +332,10 @@ public class PuzzleSolver : MonoBehaviour {
 					{
 						// The cell entered is the one just past the block's tail: at x 1 with
 						// length 2, moving 1 checks cell 3.
-						int newX = target + right - 1 + block._length;
+						int newX = origin + right - 1 + block._length;
 						if(newX < 6 && boardKey.getData(block._y, newX) == TileKind.empty)
 						{
-							block._x = target + right;
+							block._x = origin + right;
 							body(Direction.right, right);
 						}else
 						{
@@ -343,13 +343,13 @@ public class PuzzleSolver : MonoBehaviour {
 						}
 					}
 					// Put the block back so later blocks are tried from the unchanged state.
-					block._x = target;
+					block._x = origin;
 				}else
 				{
-					int target = block._y;
+					int origin = block._y;
 					for(int up = 1; up < 6; up++)
 					{
-						int newY = target - up;
+						int newY = origin - up;
 						if(newY >= 0 && boardKey.getData(newY, block._x) == TileKind.empty)
 						{
 							block._y = newY;
@@ -362,17 +362,17 @@ public class PuzzleSolver : MonoBehaviour {
 					
 					for(int down = 1; down < 6; down++)
 					{
-						int newY = target + down -1 + block._length;
+						int newY = origin + down -1 + block._length;
 						if(newY < 6 && boardKey.getData(newY, block._x) == TileKind.empty)
 						{
-							block._y = target + down;
+							block._y = origin + down;
 							body(Direction.down, down);
 						}else
 						{
 							break;
 						}
 					}
-					block._y = target;
+					block._y = origin;
 				}
 			}
 		}

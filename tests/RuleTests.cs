@@ -55,7 +55,7 @@ public class RuleTests {
 		PuzzleData easy = reader.getPuzzleDataFromDifficultAndLevel(MapDifficult.MapDifficultEasy, 1);
 		solver.initBlocks(blockObjects(easy.blocks));
 		List<Move> moves = solver.solveBlocks();
-		Assert.Equal(new[] { "4 up 2", "0 right 4" }, moves.Select(m => m._blockId + " " + m._move + " " + m._distance));
+		Assert.Equal(new[] { "4 up 2", "0 right 4" }, moves.Select(m => m._blockId + " " + m._direction + " " + m._distance));
 		foreach (MapDifficult difficult in new[] { MapDifficult.MapDifficultNormal, MapDifficult.MapDifficultHard }) {
 			PuzzleData data = reader.getPuzzleDataFromDifficultAndLevel(difficult, 1);
 			solver.initBlocks(blockObjects(data.blocks));

@@ -71,8 +71,8 @@ static class TestGame {
 	// drags the move's block by its distance, one world unit a cell
 	public static void slide(GameScene scene, Move move) {
 		Vector2 from = scene.game.curMapDataController.getBlockWithId(move._blockId).transform.position;
-		Vector2 step = move._move == Direction.left ? new Vector2(-1, 0) : move._move == Direction.right ? new Vector2(1, 0)
-			: move._move == Direction.up ? new Vector2(0, 1) : new Vector2(0, -1);
+		Vector2 step = move._direction == Direction.left ? new Vector2(-1, 0) : move._direction == Direction.right ? new Vector2(1, 0)
+			: move._direction == Direction.up ? new Vector2(0, 1) : new Vector2(0, -1);
 		Program.drag(from, from + step * move._distance);
 		Engine.runFrames(30);
 	}
