@@ -45,12 +45,12 @@ public class MusicManager : MonoBehaviour {
 	/// </summary>
 	public void refreshBackGround()
 	{
-		string packageFilePath = Application.persistentDataPath + "/music/music";
-		if(!File.Exists(packageFilePath)){
+		string musicFilePath = Application.persistentDataPath + "/music/music";
+		if(!File.Exists(musicFilePath)){
 			return;
 		}
 
-		AssetBundle bundle = AssetBundle.LoadFromFile(packageFilePath);
+		AssetBundle bundle = AssetBundle.LoadFromFile(musicFilePath);
 		musicCount = 1;
 		while(true){
 			bool hasMusic = bundle.Contains("Assets/Resources/Music/backGround"+(musicCount+1)+".mp3");
@@ -81,12 +81,12 @@ public class MusicManager : MonoBehaviour {
 		if(nextMusic == 1){
 			backGround.clip = Resources.Load("Music/backGround"+nextMusic) as AudioClip;
 		}else{
-			string packageFilePath = Application.persistentDataPath + "/music/music";
-			if(!File.Exists(packageFilePath)){
+			string musicFilePath = Application.persistentDataPath + "/music/music";
+			if(!File.Exists(musicFilePath)){
 				return;
 			}
 
-			AssetBundle bundle = AssetBundle.LoadFromFile(packageFilePath);
+			AssetBundle bundle = AssetBundle.LoadFromFile(musicFilePath);
 			backGround.clip = bundle.LoadAsset<AudioClip>("Assets/Resources/Music/backGround"+nextMusic+".mp3");
 			bundle.Unload(false);
 		}

@@ -112,49 +112,49 @@ public class TextureLoader : MonoBehaviour {
     private void refreshPicsFromBundle(int packageId){
         // Two packages share one theme bundle: 3 and 4 map to theme 2, 5 and 6 to theme 3. Odd ids
         // take levelTitle1, even ids levelTitle2.
-        int realPackageId = (packageId + 1)/2;
-        string packagePath = Application.persistentDataPath + "/packages/theme" + realPackageId;
+        int themeId = (packageId + 1)/2;
+        string packagePath = Application.persistentDataPath + "/packages/theme" + themeId;
         // If the bundle is missing, every list keeps the previous package's art.
         if (!File.Exists(packagePath)) {
             return;
         }
         AssetBundle bundle = AssetBundle.LoadFromFile(packagePath);
-        GameBack = bundle.LoadAsset<GameObject>("Assets/Resources/Theme/Theme" + realPackageId + "/gameBack.prefab");
-        LevelBack = bundle.LoadAsset<GameObject>("Assets/Resources/Theme/Theme" + realPackageId + "/leveBack.prefab");
-        levelTitle = bundle.LoadAsset<Texture2D>("Assets/Resources/Theme/Theme" + realPackageId +"/levelTitle"+ (packageId%2 == 1? 1 : 2) +".png");
+        GameBack = bundle.LoadAsset<GameObject>("Assets/Resources/Theme/Theme" + themeId + "/gameBack.prefab");
+        LevelBack = bundle.LoadAsset<GameObject>("Assets/Resources/Theme/Theme" + themeId + "/leveBack.prefab");
+        levelTitle = bundle.LoadAsset<Texture2D>("Assets/Resources/Theme/Theme" + themeId +"/levelTitle"+ (packageId%2 == 1? 1 : 2) +".png");
         
         pauseBack = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, pauseBack, realPackageId, "pauseBack");
+        initTextureArrayFromBundle(bundle, pauseBack, themeId, "pauseBack");
         
         winBack = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, winBack, realPackageId, "winBack");
+        initTextureArrayFromBundle(bundle, winBack, themeId, "winBack");
         
         h2 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, h2, realPackageId, "h2-");
+        initTextureArrayFromBundle(bundle, h2, themeId, "h2-");
         
         h3 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, h3, realPackageId, "h3-");
+        initTextureArrayFromBundle(bundle, h3, themeId, "h3-");
         
         v2 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, v2, realPackageId, "v2-");
+        initTextureArrayFromBundle(bundle, v2, themeId, "v2-");
         
         v3 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, v3, realPackageId, "v3-");
+        initTextureArrayFromBundle(bundle, v3, themeId, "v3-");
         
         targetObj = new List<GameObject> ();
-        initGameObjectArrayFromBundle(bundle, targetObj, realPackageId, "target");
+        initGameObjectArrayFromBundle(bundle, targetObj, themeId, "target");
         
         topBack = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, topBack, realPackageId, "topback");
+        initTextureArrayFromBundle(bundle, topBack, themeId, "topback");
         
         smallBack1 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, smallBack1, realPackageId, "smallBack1-");
+        initTextureArrayFromBundle(bundle, smallBack1, themeId, "smallBack1-");
         
         smallBack2 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, smallBack2, realPackageId, "smallBack2-");
+        initTextureArrayFromBundle(bundle, smallBack2, themeId, "smallBack2-");
         
         smallBack3 = new List<Texture2D> ();
-        initTextureArrayFromBundle(bundle, smallBack3, realPackageId, "smallBack3-");
+        initTextureArrayFromBundle(bundle, smallBack3, themeId, "smallBack3-");
         // Unload(false) releases the bundle but keeps the assets already loaded, so the lists stay
         // valid.
         bundle.Unload(false);
@@ -191,10 +191,10 @@ public class TextureLoader : MonoBehaviour {
     /// Numbering starts at 1 and stops at the first missing file, so a gap hides every later image.
     /// The name is appended directly, so callers include any dash themselves, as in "h2-".
     /// </summary>
-    private void initTextureArrayFromBundle(AssetBundle asset, List<Texture2D> tArray, int packageId, string arrayName){
+    private void initTextureArrayFromBundle(AssetBundle bundle, List<Texture2D> tArray, int themeId, string arrayName){
         int i = 1;
         while (true) {
-            Texture2D texture = asset.LoadAsset<Texture2D>("Assets/Resources/Theme/Theme" + packageId + "/" + arrayName+ i + ".png");
+            Texture2D texture = bundle.LoadAsset<Texture2D>("Assets/Resources/Theme/Theme" + themeId + "/" + arrayName+ i + ".png");
             if (texture != null) {
                 tArray.Add(texture);
                 i++;
@@ -208,12 +208,12 @@ public class TextureLoader : MonoBehaviour {
     /// Unlike the texture loader, this one inserts the dash itself, so "target" finds target-1,
     /// target-2 and so on.
     /// </summary>
-    private void initGameObjectArrayFromBundle(AssetBundle asset, List<GameObject> tArray, int packageId, string arrayName){
+    private void initGameObjectArrayFromBundle(AssetBundle bundle, List<GameObject> tArray, int themeId, string arrayName){
         int i = 1;
         while (true) {
-            GameObject texture = asset.LoadAsset<GameObject>("Assets/Resources/Theme/Theme" + packageId + "/" + arrayName+ "-" + i + ".prefab");
-            if (texture != null) {
-                tArray.Add(texture);
+            GameObject prefab = bundle.LoadAsset<GameObject>("Assets/Resources/Theme/Theme" + themeId + "/" + arrayName+ "-" + i + ".prefab");
+            if (prefab != null) {
+                tArray.Add(prefab);
                 i++;
             }else{
                 break;
