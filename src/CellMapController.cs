@@ -113,12 +113,12 @@ public class CellMapController : MonoBehaviour {
     // get block move range with blocking positions
     private Vector2 getBlockMoveRangeWithPosArray(BlockController block, Vector2[] posArray) {
         int canMoveLeft = 0;
-        int canMoveReft = 0;
+        int canMoveRight = 0;
         // move left
         if (block.blockDirection == BlockDirection.BlockDirectionHorizon) {
             // base pos
             canMoveLeft = (int)posArray[0].x;
-            canMoveReft = (int)posArray[0].x;
+            canMoveRight = (int)posArray[0].x;
 
             // ahead
             for (int i = (int)posArray[0].x; i >= 0; i--) {
@@ -140,7 +140,7 @@ public class CellMapController : MonoBehaviour {
                     if (tId != -1) {
                         break;
                     }
-                    canMoveReft++;
+                    canMoveRight++;
                 }
                 else {
                     break;
@@ -150,7 +150,7 @@ public class CellMapController : MonoBehaviour {
         else {
             // base pos
             canMoveLeft = (int)posArray[0].y;
-            canMoveReft = (int)posArray[0].y;
+            canMoveRight = (int)posArray[0].y;
 
             // ahead
             for (int i = (int)posArray[0].y; i >= 0; i--) {
@@ -172,7 +172,7 @@ public class CellMapController : MonoBehaviour {
                     if (tId != -1) {
                         break;
                     }
-                    canMoveReft++;
+                    canMoveRight++;
                 }
                 else {
                     break;
@@ -180,7 +180,7 @@ public class CellMapController : MonoBehaviour {
             }
         }
 
-        return new Vector2(canMoveLeft, canMoveReft);
+        return new Vector2(canMoveLeft, canMoveRight);
     }
 
     #endregion

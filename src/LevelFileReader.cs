@@ -195,12 +195,12 @@ public class LevelFileReader : MonoBehaviour
         BinaryReader reader = new BinaryReader (stream);
         // The header is four 4-byte integers: the total, then the easy, normal and hard counts in
         // that order.
-        totalMapCount = getSmallEndianInt32 (reader);
+        totalMapCount = getBigEndianInt32 (reader);
         // The index i is cast to MapDifficult, so this assumes Easy, Normal and Hard are 0, 1 and
         // 2.
         for(int i = 0; i < 3; i++)
         {
-            int mapCount = getSmallEndianInt32 (reader);
+            int mapCount = getBigEndianInt32 (reader);
             switch ((MapDifficult)i)
             {
                 case MapDifficult.MapDifficultEasy:
@@ -221,7 +221,7 @@ public class LevelFileReader : MonoBehaviour
     /// Reads a big-endian int by reversing the bytes before BitConverter, which assumes a
     /// little-endian host. For example, 00 00 01 2C becomes 300.
     /// </summary>
-    private int getSmallEndianInt32(BinaryReader br)
+    private int getBigEndianInt32(BinaryReader br)
     {
         byte[] buffer = br.ReadBytes (4);
         System.Array.Reverse(buffer);

@@ -105,11 +105,11 @@ public class LevelLayerController : MonoBehaviour
 
         LevelButtonController levelButtonController = levelButton.GetComponent<LevelButtonController>();
         int best = saveDataManager.myData.packageList[packageId-1].levelList[index].best;
-        int startCount = saveDataManager.myData.packageList[packageId-1].levelList[index].starCount;
+        int starCount = saveDataManager.myData.packageList[packageId-1].levelList[index].starCount;
         // The level's index within the package is mapped to a difficulty and a file level, and the
         // full map is decoded only for its blocks.
         ArrayList blocks = fileReader.getPuzzleDataFromDifficultAndLevel(packageDataController.getDifficultWithPackage(packageId, index+1), packageDataController.getLevelWithPackage(packageId, index + 1)).blocks;
-        levelButtonController.initLevelButton(index+1, best, startCount, blocks);
+        levelButtonController.initLevelButton(index+1, best, starCount, blocks);
     }
 
     void backCB()

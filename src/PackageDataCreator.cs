@@ -15,15 +15,15 @@ public class PackageDataCreator : MonoBehaviour {
 		for (int i = firstIndex; i < firstIndex + packageCount; i++)
 		{
 			string relativePath = "PackageData/"+i+".txt";
-			string relativePath2 = "PackageData/"+i+".bytes";
+			string bytesRelativePath = "PackageData/"+i+".bytes";
 			string dataPath = Path.Combine(Application.streamingAssetsPath, relativePath);
-			string dataPath2 = Path.Combine(Application.streamingAssetsPath, relativePath2);
+			string bytesDataPath = Path.Combine(Application.streamingAssetsPath, bytesRelativePath);
 			
 			// A missing .txt file throws here and stops the remaining packs.
 			string data = File.ReadAllText(dataPath);
 			data = GameSaveDataController.AESEncrypt(data, key);
 			
-			StreamWriter sw = File.CreateText(dataPath2);
+			StreamWriter sw = File.CreateText(bytesDataPath);
 			sw.Write(data);
 			sw.Close();
 		}

@@ -69,16 +69,16 @@ public class PauseMenuController : MonoBehaviour {
 
 		// Listeners are added in Start, so Start must run before the toggles are used.
 		musicToggle.onValueChanged.AddListener (
-			delegate(bool arg0) 
+			delegate(bool isOn) 
 			{
-				musicCB(arg0);
+				musicCB(isOn);
 			}
 		);
 		
 		soundToggle.onValueChanged.AddListener (
-			delegate(bool arg0) 
+			delegate(bool isOn) 
 			{
-				soundCB(arg0);
+				soundCB(isOn);
 			}
 		);
 

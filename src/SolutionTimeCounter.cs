@@ -52,16 +52,16 @@ public class SolutionTimeCounter : MonoBehaviour {
 		curMapDataController.initBlocks (curPuzzleData.blocks, gameObject.transform);
 		puzzleSolver.initBlocks (curMapDataController.blocks);	
 
-		long time1 = GameController.GetTimeStamp ();
+		long startTime = GameController.GetTimeStamp ();
 		System.Collections.Generic.List<Move> movesList = puzzleSolver.solveBlocks ();
-		long time2 = GameController.GetTimeStamp ();
+		long endTime = GameController.GetTimeStamp ();
 		string restr;
 		if (movesList == null) {
 						// A null move list is logged as overlong. The label uses the global index,
 						// not the mapped level.
 						restr = "难度:"+difficult+", 关卡号:" + index + ", 用时: 超长\n";
 				}else{
-					restr = "难度:"+difficult+", 关卡号:" + index + ", 用时: " + (time2-time1) + "\n";
+					restr = "难度:"+difficult+", 关卡号:" + index + ", 用时: " + (endTime-startTime) + "\n";
 				}
 		// Blocks and the map copy are destroyed on every pass so instances don't pile up across
 		// levels.

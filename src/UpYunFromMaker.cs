@@ -15,7 +15,7 @@ public class UpYunFromMaker : MonoBehaviour {
 	}
 
 	public static WWWForm getUpYunFrom(string operatorName, string password, string path, long contentSize, string method){
-		WWWForm from = new WWWForm();
+		WWWForm form = new WWWForm();
 
 		// The "r" format gives an RFC 1123 GMT date. The same string is sent as Date so it matches
 		// the signed text.
@@ -25,10 +25,10 @@ public class UpYunFromMaker : MonoBehaviour {
 		Debug.Log (method + "&" + path + "&" + strdate + "&" + contentSize);
 		
 		// This form carries no "UpYun " prefix and uses uppercase hex, unlike the header version.
-		from.AddField ("Authorization", operatorName + ":" + signature);
-		from.AddField ("Date", strdate);
+		form.AddField ("Authorization", operatorName + ":" + signature);
+		form.AddField ("Date", strdate);
 
-		return from;
+		return form;
 	}
 
 	public static string Md5Sum(string input)

@@ -54,7 +54,7 @@ public class UpYunHeadersMaker : MonoBehaviour {
         try {
             string msg = (string)jd ["msg"];
             string code = jd ["code"].ToString();
-            string iddd = (string)jd["id"];
+            string id = (string)jd["id"];
             
             Debug.Log (result);
             return true;

@@ -50,8 +50,8 @@ public class WinLayerController : MonoBehaviour {
 	}
 
 	void refreshLayer() {
-		var rand = TextureLoader.getRandTextureFromArray(textureLoader.winBack);
-		backImage.sprite = Sprite.Create(rand, new Rect(0, 0, rand.width, rand.height), new Vector2(0.5f, 0.5f));
+		var texture = TextureLoader.getRandTextureFromArray(textureLoader.winBack);
+		backImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		backImage.SetNativeSize();
 		for (var i = 0; i < 3; i++) {
 			stars[i].gameObject.SetActive(i < starCount);
