@@ -37,10 +37,6 @@ public class PauseMenuController : MonoBehaviour {
 
 	private bool isStart;
 
-	/// <summary>
-	/// Skipped on the first enable because Start sets these; later each opening picks a new
-	/// background and reapplies saved switches.
-	/// </summary>
 	void Awake() {
 	}
 
@@ -103,6 +99,10 @@ public class PauseMenuController : MonoBehaviour {
 	void Update () {
 	}
 
+	/// <summary>
+	/// Skipped on the first enable because Start sets these; later each opening picks a new
+	/// background and reapplies saved switches.
+	/// </summary>
 	void OnEnable()
 	{
 		if (isStart)
