@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Xunit;
 
-// jobs 4 to 7, 11 and 12: playing a level
+// playing a level
 public class PlayTests {
 	[Fact]
 	public void playingALevelSavesBestAndStars() {

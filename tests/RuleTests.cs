@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// the rules the jobs rest on: the level file, the solver, the pack level ids, the cell map, the pack files
+// the rules the game rests on: the level file, the solver, the pack level ids, the cell map, the pack files
 public class RuleTests {
 	static LevelFileReader levelFile() {
 		Engine.reset();

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using System.Linq;
 using Xunit;
 
-// jobs 1, 2, 3, 8 and 9: the menus and screens
+// the menus and screens
 public class ScreenTests {
 	[Fact]
 	public void mainMenuOpensTheScreensAndKeepsTheAudioSettings() {

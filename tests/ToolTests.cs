@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
-// jobs 13 to 15: the pack data tool, the solver timing tool and the storage request signing
+// the pack data tool, the solver timing tool and the storage request signing
 public class ToolTests {
 	static string tempFolder() {
 		return Path.Combine(Path.GetTempPath(), "blocks-tool-" + Guid.NewGuid().ToString("N"));

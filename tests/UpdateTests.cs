@@ -2,7 +2,7 @@ using UnityEngine;
 using System.IO;
 using Xunit;
 
-// jobs 10 and 11: the content update against the update server's stand-in, and the art and music it brings
+// the content update against the update server's stand-in, and the art and music it brings
 public class UpdateTests {
 	[Fact]
 	public void unlockingPackTwoDownloadsPacksArtAndMusic() {
