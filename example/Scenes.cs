@@ -131,7 +131,6 @@ public static class Scenes {
 		packageLayer.backButton = button("PackageBack", packageObject);
 		packageLayer.scrollRect = node("PackageScroll", packageObject).AddComponent<ScrollRect>();
 		packageLayer.scrollViewContent = node("PackageList", packageLayer.scrollRect.gameObject);
-		packageLayer.scrollViewContent.AddComponent<VerticalLayoutGroup>();
 		packageLayer.PackageButton = packageButton;
 		packageLayer.LockedItem = lockedItem;
 		packageLayer.levelLayerController = scene.levelLayer;

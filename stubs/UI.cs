@@ -77,8 +77,6 @@ namespace UnityEngine.UI {
     }
 
     public class ScrollRect : Behaviour { }
-
-    public class VerticalLayoutGroup : Behaviour { }
 }
 
 namespace UnityEngine {
